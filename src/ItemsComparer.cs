@@ -1,0 +1,7 @@
+namespace Galrinor
+{
+    class ItemsComparer
+    {
+
+    }
+}
