@@ -511,14 +511,15 @@ namespace Galrinor
             style.Font.Strikeout = _titleFont.Strikeout;
             style.Font.Underline = _titleFont.Underline;
 
-            writer.EnterStyle(style);
+            style.AddAttributesToRender(writer);
+            writer.RenderBeginTag(HtmlTextWriterTag.Span);
 
             if (MainFeed != null)
                 writer.Write(Title);
             else
                 writer.Write("No RSS feed to display");
 
-            writer.ExitStyle(style);
+            writer.RenderEndTag();
 
             return stringBuilder.ToString();
         }
@@ -583,7 +584,8 @@ namespace Galrinor
                     color = "#" + style2.ForeColor.Name.Substring(2);
                 }
 
-                writer.EnterStyle(style2);
+                style2.AddAttributesToRender(writer);
+                writer.RenderBeginTag(HtmlTextWriterTag.Span);
 
 
                 //List tag begin
@@ -648,7 +650,7 @@ namespace Galrinor
 
 
 
-                writer.ExitStyle(style2);
+                writer.RenderEndTag();
             }
             else
             {
@@ -695,12 +697,13 @@ namespace Galrinor
                 color = "#" + style2.ForeColor.Name.Substring(2);
             }
 
-            writer.EnterStyle(style2);
+            style2.AddAttributesToRender(writer);
+            writer.RenderBeginTag(HtmlTextWriterTag.Span);
             writer.Write("<div align=\"right\"><a href=\"http://www.galrinor.com\" "
                          +HTMLOpenLinkInNewWindow
                          +" style=\"color:" + color + "\">" 
                          +"Add <b>Free RSS Muncher</b> to your website!</a></div>");
-            writer.ExitStyle(style2);
+            writer.RenderEndTag();
 
             if (this.AdsHTML[2] != null && this.AdsHTML[2] != "")
             {
@@ -730,9 +733,10 @@ namespace Galrinor
             style.Font.Underline = _titleFont.Underline;
 
            
-            writer.EnterStyle(style);
+            style.AddAttributesToRender(writer);
+            writer.RenderBeginTag(HtmlTextWriterTag.Span);
             writer.Write("No RSS feed to display");
-            writer.ExitStyle(style);
+            writer.RenderEndTag();
 
             return stringBuilder.ToString();
         }
