@@ -22,6 +22,7 @@ namespace Galrinor
                 StreamReader SR = new StreamReader(Response.GetResponseStream());
                 
                 string Output = SR.ReadToEnd();
+                Response.Close();
                 
                 return Output;
             }
