@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Security;
@@ -9,6 +10,7 @@ using System.Threading;
 namespace FreeRssMuncherTests
 {
     // Serves the tests' feeds on 127.0.0.1: Feeds maps a path to its text, any other path answers 404.
+    // A POST is the ad service's SOAP call: it is kept in AdRequest and answered with AdAnswer, if set.
     class FeedServer : IDisposable
     {
         private HttpListener listener = new HttpListener();
@@ -16,6 +18,10 @@ namespace FreeRssMuncherTests
         public Dictionary<string, string> Feeds = new Dictionary<string, string>();
 
         public string Url;
+
+        public string AdAnswer;
+
+        public string AdRequest;
 
         public FeedServer()
         {
@@ -59,6 +65,13 @@ namespace FreeRssMuncherTests
                 lock (Feeds)
                 {
                     Feeds.TryGetValue(context.Request.Url.AbsolutePath, out text);
+                }
+                if (context.Request.HttpMethod == "POST" && AdAnswer != null)
+                {
+                    AdRequest = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    text = "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>"
+                        + "<GetAdHTMLResponse xmlns=\"http://galrinor.com/\"><GetAdHTMLResult>" + SecurityElement.Escape(AdAnswer)
+                        + "</GetAdHTMLResult></GetAdHTMLResponse></soap:Body></soap:Envelope>";
                 }
                 if (text == null)
                 {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.Hosting;
 using System.Web.UI;
 using Galrinor;
 using Xunit;
@@ -48,10 +49,32 @@ namespace FreeRssMuncherTests
             }
         }
 
+        // A browser's request: its Host, Accept-Language and address.
+        private class BrowserRequest : SimpleWorkerRequest
+        {
+            public BrowserRequest(TextWriter output) : base("/", Path.GetTempPath(), "a.aspx", "", output)
+            {
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderHost)
+                    return "news.example.org";
+                if (index == HeaderAcceptLanguage)
+                    return "fr-FR,fr;q=0.8";
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override string GetRemoteAddress()
+            {
+                return "127.0.0.2";
+            }
+        }
+
         private static string RenderInPage(FreeRSSMuncher control)
         {
             StringWriter text = new StringWriter();
-            HttpContext context = new HttpContext(new HttpRequest("a.aspx", "http://localhost/a.aspx", ""), new HttpResponse(text));
+            HttpContext context = new HttpContext(new BrowserRequest(text));
             new TestPage(control).ProcessRequest(context);
             context.Response.Flush();
             return text.ToString();
@@ -164,6 +187,22 @@ namespace FreeRssMuncherTests
             server.Feeds["/live.xml"] = FeedServer.Rss(FeedServer.Item("Live two", "http://127.0.0.1/2", "Fri, 11 Dec 2026 10:00:00 GMT"));
             Assert.Contains("Live two", RenderInPage(control));
             Assert.Contains("Live two", RenderInPage(control));
+        }
+
+        [Fact]
+        public void AdFromTheAdServiceEndsTheListAndFollowsTheCreditLine()
+        {
+            server.Feeds["/ad.xml"] = FeedServer.Rss(FeedServer.Item("Paid for", "http://127.0.0.1/p", "Thu, 10 Dec 2026 10:00:00 GMT"));
+            server.AdAnswer = "Ad title<newpart>http://127.0.0.1/ad<newpart><b>Bottom part</b>";
+            FreeRSSMuncher control = new FreeRSSMuncher();
+            control.RssFeedURLNo1 = server.Url + "ad.xml";
+
+            string html = RenderInPage(control);
+
+            Assert.Contains(">Paid for</a><br /><a href=\"http://127.0.0.1/ad\"  style=\"color:Black\">[Ad] Ad title</a></span>", html);
+            Assert.Contains("to your website!</a></div></span><br /><b>Bottom part</b><br />", html);
+            Assert.Contains("<Domain>news.example.org</Domain><ControlVersion>frm 2.00</ControlVersion><rssUsed>" + server.Url
+                + "ad.xml</rssUsed><UserIP>127.0.0.2</UserIP><UserCulture>fr-FR</UserCulture>", server.AdRequest);
         }
 
         [Fact]
