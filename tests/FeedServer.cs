@@ -62,10 +62,7 @@ namespace FreeRssMuncherTests
                 }
 
                 string text;
-                lock (Feeds)
-                {
-                    Feeds.TryGetValue(context.Request.Url.AbsolutePath, out text);
-                }
+                Feeds.TryGetValue(context.Request.Url.AbsolutePath, out text);
                 if (context.Request.HttpMethod == "POST" && AdAnswer != null)
                 {
                     AdRequest = new StreamReader(context.Request.InputStream).ReadToEnd();
