@@ -378,8 +378,8 @@ namespace Galrinor
                                 Page.Cache.Insert("RSSFeedCache"
                                                              + RSSInfo.URL,
                                                              FeedHTML,
-                                                             null, DateTime.MaxValue,
-                                                             TimeSpan.FromSeconds(this._rssCacheDuration));
+                                                             null, DateTime.Now.AddSeconds(this._rssCacheDuration),
+                                                             Cache.NoSlidingExpiration);
 
                                 MainFeed = MyTools.GetFeedFromHTML(FeedHTML);
                                 this.AllRSSItems.AddRange(MainFeed.Items);

@@ -69,6 +69,7 @@ namespace Galrinor
             StreamReader SR = new StreamReader(Response.GetResponseStream());
 
             string Output = SR.ReadToEnd();
+            Response.Close();
 
             return Output;
         }

@@ -167,6 +167,7 @@ namespace FreeRssMuncherTests
             FreeRSSMuncher control = new FreeRSSMuncher();
             control.RssFeedURLNo1 = server.Url + "cached.xml";
             control.EnableRSSCaching = true;
+            control.RSSCacheDuration = 1.5;
 
             Assert.Contains("First text", RenderInPage(control));
             server.Feeds["/cached.xml"] = FeedServer.Rss(FeedServer.Item("Second text", "http://127.0.0.1/2", "Fri, 11 Dec 2026 10:00:00 GMT"));
@@ -174,6 +175,12 @@ namespace FreeRssMuncherTests
 
             Assert.Contains("First text", html);
             Assert.DoesNotContain("Second text", html);
+
+            // Read again within the duration, the cached text still runs out the duration after it was fetched.
+            System.Threading.Thread.Sleep(1000);
+            Assert.Contains("First text", RenderInPage(control));
+            System.Threading.Thread.Sleep(1000);
+            Assert.Contains("Second text", RenderInPage(control));
         }
 
         [Fact]
