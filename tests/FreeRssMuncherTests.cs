@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.UI;
@@ -176,10 +177,10 @@ namespace FreeRssMuncherTests
             Assert.Contains("First text", html);
             Assert.DoesNotContain("Second text", html);
 
-            // Read again within the duration, the cached text still runs out the duration after it was fetched.
-            System.Threading.Thread.Sleep(1000);
+            // A read within the duration does not push its end back: the text runs out 1.5 s after the fetch.
+            Thread.Sleep(1000);
             Assert.Contains("First text", RenderInPage(control));
-            System.Threading.Thread.Sleep(1000);
+            Thread.Sleep(1000);
             Assert.Contains("Second text", RenderInPage(control));
         }
 
